@@ -28,7 +28,7 @@ namespace GeneratedCommon.Serialization
         public SampleSerializer()
         {
             this._m = new MemoryStream();
-            this._s = new StreamWriter(this._m);
+            this._s = new StreamWriter(this._m) { AutoFlush = true };
         }
 
         /// <summary>

@@ -54,7 +54,9 @@ namespace GeneratedCommon.Tasks
 
         private void UpdateLoop()
         {
-            while (_isActive)
+            // Each call drains the queue at least once, so Stop(loopHandler) can run what is left
+            // after the flag is cleared.
+            do
             {
                 do
                 {
@@ -96,7 +98,7 @@ namespace GeneratedCommon.Tasks
                 // Sleeping 1 ms when idle keeps the loop from spinning on the CPU.
                 Thread.Sleep(1);
 
-            }
+            } while (_isActive);
 
             _tcs.TrySetResult(null);
         }
@@ -107,6 +109,9 @@ namespace GeneratedCommon.Tasks
         /// <param name="loopHandler">Call back for allowing the caller to quit the loop early</param>
         public void Stop(Func<bool> loopHandler)
         {
+            // The dedicated thread stops first, so what is still queued runs once, on this thread.
+            Stop().Wait();
+
             while (_actions.Count > 0)
             {
                 UpdateLoop();
