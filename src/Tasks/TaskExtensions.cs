@@ -224,12 +224,12 @@ namespace GeneratedCommon.Tasks
             {
                 await task;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // A cancelled task is not faulted, so its exception is swallowed and the returned
                 // task completes successfully. Await rethrows only the first inner exception.
                 if (task.IsFaulted)
-                    throw ex;
+                    throw;
             }
         }
 
@@ -239,10 +239,10 @@ namespace GeneratedCommon.Tasks
             {
                 await task;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (task.IsFaulted)
-                    throw ex;
+                    throw;
             }
         }
 
