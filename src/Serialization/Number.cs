@@ -824,7 +824,7 @@ namespace GeneratedCommon.Serialization
             switch (n._type)
             {
                 case NumberType._float:
-                    return (float) n._float;
+                    return n._float;
 
                 case NumberType._double:
                     return (float) n._double;
@@ -841,7 +841,7 @@ namespace GeneratedCommon.Serialization
                     return null;
 
                 case NumberType._float:
-                    return (float) n._float;
+                    return n._float;
 
                 case NumberType._double:
                     return (float) n._double;
@@ -858,7 +858,7 @@ namespace GeneratedCommon.Serialization
                     return n._float;
 
                 case NumberType._double:
-                    return (double) n._double;
+                    return n._double;
             }
 
             throw new InvalidCastException("cannot convert to double. actual: " + n._type);
@@ -872,10 +872,10 @@ namespace GeneratedCommon.Serialization
                     return null;
 
                 case NumberType._float:
-                    return (double) n._float;
+                    return n._float;
 
                 case NumberType._double:
-                    return (double) n._double;
+                    return n._double;
             }
 
             throw new InvalidCastException("cannot convert to double. actual: " + n._type);
