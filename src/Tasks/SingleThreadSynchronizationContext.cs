@@ -78,8 +78,7 @@ namespace GeneratedCommon.Tasks
 
                     for (int i = 0; i < _actionExecutionBuffer.Count; i++)
                     {
-                        var action = _actionExecutionBuffer[i];
-                        (var a, var state) = action;
+                        (var a, var state) = _actionExecutionBuffer[i];
                         try
                         {
                             a(state);
